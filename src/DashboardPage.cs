@@ -19,7 +19,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using SkiaSharp;
 using Syncfusion.SfPdfViewer.XForms;
-using SkiaSharp.Extended.Svg;
 using IxreVo;
 
 namespace Dashboards

@@ -40,7 +40,7 @@ namespace Dashboards
             dashItemSelectedLoader.root = this;
             ResourceDict.Add("DashItemSelectedTemplate", DashItemSelectedTemplate);
 
-            var expandableLoader = new ExpandableTemplateLoader();
+            var expandableLoader = new DashboardGroupTemplate();
             ExpandableTemplate = new DataTemplate(expandableLoader.LoadDataTemplate);
             expandableLoader.parentValues = new object[] { ExpandableTemplate, ResourceDict, this };
             expandableLoader.root = this;
@@ -163,7 +163,7 @@ namespace Dashboards
             titleRow.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             titleRow.SetValue(Grid.PaddingProperty, new Thickness(10));
             titleRow.SetValue(Grid.ColumnSpacingProperty, 20d);
-            titleRow.SetValue(Layout.IsClippedToBoundsProperty, true);
+            titleRow.SetValue(Xamarin.Forms.Layout.IsClippedToBoundsProperty, true);
             titleRow.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(54.5, GridUnitType.Absolute) });
             titleRow.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             titleRow.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.0, GridUnitType.Star) });
@@ -264,10 +264,10 @@ namespace Dashboards
                 frame.SetValue(HeightRequestProperty, 60.0d);
                 frame.SetValue(WidthRequestProperty, 60.0d);
                 frame.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
-                frame.SetValue(Layout.PaddingProperty, new Thickness(0));
+                frame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
                 frame.SetValue(Frame.CornerRadiusProperty, (float)(30f));
                 frame.SetValue(Frame.HasShadowProperty, (bool)(false));
-                frame.SetValue(Layout.IsClippedToBoundsProperty, true);
+                frame.SetValue(Xamarin.Forms.Layout.IsClippedToBoundsProperty, true);
                 frame.SetValue(BackgroundColorProperty, Color.DodgerBlue);
                 button.Clicked += clicked;
                 button.SetValue(ViewButtonBase.ButtonBackgroundColorProperty, Color.Transparent);
@@ -313,7 +313,7 @@ namespace Dashboards
             ContentGrid.ColumnDefinitions.Add(WebViewColumn);
 
             var webviewHolder = new Grid();
-            webviewHolder.SetValue(Layout.IsClippedToBoundsProperty, true);
+            webviewHolder.SetValue(Xamarin.Forms.Layout.IsClippedToBoundsProperty, true);
             webview = new WebView();
             webview.SetValue(HeightRequestProperty, 1000.0d);
             webview.SetValue(WidthRequestProperty, 1000.0d);

@@ -84,10 +84,10 @@ namespace Dashboards {
                 listView.VerticalOptions = LayoutOptions.FillAndExpand;
                 listView.ItemSpacing = new Thickness(0);
                 listView.AutoFitMode = AutoFitMode.Height;
-                listView.SelectionMode = global::Syncfusion.ListView.XForms.SelectionMode.None;
+                listView.SelectionMode = global::Syncfusion.ListView.XForms.SelectionMode.Single;
                 listView.SelectionChanged += root.PanelChanged;
                 listView.ItemTemplate = (DataTemplate)FindResource("DashItemTemplate");
-                listView.SetValue(SfListView.SelectedItemProperty, FindResource("DashItemSelectedTemplate"));
+                listView.SetValue(SfListView.SelectedItemTemplateProperty, FindResource("DashItemSelectedTemplate"));
 
                 listGrid.Children.Add(listView);
                 rootGrid.Children.Add(listGrid);

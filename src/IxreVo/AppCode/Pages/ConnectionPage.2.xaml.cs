@@ -4,10 +4,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using ZXing;
-using ZXing.Common;
 using Xamarin.Forms.Xaml;
-using Plugin.Geolocator;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
@@ -48,26 +45,13 @@ namespace IxreVo
         private BoxView ControlsDimmer;
         private PopupEULA Eula;
 
-        public ConnectionPage()
-        {
-            InitializeComponent();
-            // As the ActivityIndicator has it's own visibility property, I've linked it to this trigger
-            ActivityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsVisible");
-
-            // This causes the ui to be updated following the api calls return, ensures it displays companies correctly
-            CompanyModel ??= DataBaseManager.DB.Table<CompanyModel>().FirstOrDefaultAsync().Result;
-
-            if (CompanyModel != null)
-                DoPickerRefresh();
-        }
-
         private void InitializeComponent()
         {
             var common = new CommonManipulator();
             var lang = new LanguageManipulator();
 
-            templateOption = new DataTemplate();
-            templateSelection = new DataTemplate();
+            templateOption = CreateOptionTemplate();
+            templateSelection = CreateSelectionTemplate();
 
             Resources = new ResourceDictionary
             {
@@ -130,7 +114,7 @@ namespace IxreVo
                 ItemSpacing = new Thickness(1),
                 ItemTemplate = templateOption,
                 SelectedItemTemplate = templateSelection,
-                SelectionMode = Syncfusion.ListView.XForms.SelectionMode.None,
+                SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Single,
                 LayoutManager = new Syncfusion.ListView.XForms.GridLayout { SpanCount = 1 }
             };
 
@@ -326,109 +310,7 @@ namespace IxreVo
             return entry;
         }
 
-        public async void DoPickerRefresh()
-        {
-            var companies = await DataBaseManager.DB.Table<CompanyModel>().ToListAsync();
-
-            if (companies.Count > 0)
-            {
-                listView.ItemsSource = companies;
-                listView.SelectedItem = companies.FirstOrDefault(c => c.CompanyCode == CompanyModel.CompanyCode);
-            }
-        }
-
-
-        #region EVENTS
-
-        public async void OptionClicked(object sender, ItemTappedEventArgs e)
-        {
-            if (DataBaseManager.DB == null)
-                throw new Exception("(ConnectionPage.xaml.cs / OptionClicked) " + Constants.DBException.InitException);
-
-            var option = e.Item as OptionModel;
-            CompanyModel = e.Item as CompanyModel;
-
-            if (option != null)
-            {
-                ActivateSelection(option);
-                await DataBaseManager.DB.UpdateAsync(CompanyModel);
-              
-                if (option.OptionName == "Settings")
-                {
-                    Device.OpenUri(new System.Uri("app-settings:"));
-#if __IOS__
-                    ControlsDimmer.Opacity = 0.3;
-                    Minus.IsClickDisabled = true;
-                    Plus.IsClickDisabled = true;
-                    Undo.IsClickDisabled = true;
-                    ControlsDimmer.IsVisible = true;
-#elif __ANDROID__
-                    CustomMessage.Say("When returning to the app please press the 'Back' button on your device");
-#endif 
-                }
-                if (option.OptionName == "Connect")
-                {
-                    await Navigation.PushAsync(new OptionsConfigPage() { CompanyModel = CompanyModel, OptionModel = option });
-                }
-            }
-            else
-            {
-                var company = e.Item as CompanyModel;
-                if (CompanyModel != null)
-                {
-                    ActivateSelection(company);
-                    await DataBaseManager.DB.UpdateAsync(CompanyModel);
-                }
-            }
-        }
-
-        
-        public void HandleOptions(object sender, EventArgs e)
-        {
-            Eula.IsVisible = true;
-            ControlsDimmer.Opacity = 0.3;
-            ControlsDimmer.IsVisible = true;
-            Minus.IsClickDisabled = true;
-            Plus.IsClickDisabled = true;
-            Undo.IsClickDisabled = true;
-            listView.IsEnabled = false;
-        }
-#endregion
-
 #region NAVIGATION
-
-        // Convenience method to do nav and control enabling/disabling.
-        private async Task DoNavigateAsync()
-        {
-            if(App.forceChangePassword)
-            {
-                await Navigation.PushAsync(new ChangePasswordPage());
-                App.forceChangePassword = false;
-            }
-            else
-            {
-                if (App.SettingsCompanyCode == CompanyModel.CompanyCode)
-                    App.ForceSettingsUpdate = false;
-                else
-                    App.ForceSettingsUpdate = true;
-
-                var companies = await DataBaseManager.DB.Table<CompanyModel>().ToListAsync();
-                foreach(var c in companies)
-                {
-                    c.Selected = false;
-                    await DataBaseManager.DB.UpdateAsync(c);
-                }
-
-                CompanyModel.Selected = true;
-                await DataBaseManager.DB.UpdateAsync(CompanyModel);
-
-                
-                App.SettingsCompanyCode = CompanyModel.CompanyCode;
-
-                Navigation.InsertPageBefore(new HomePage(), Navigation.NavigationStack[0]);
-                await Navigation.PopToRootAsync();
-            }
-        }
 
         // Called by the page behind modals that indicate processing to disable user functions
         public void NavObscured()
@@ -451,86 +333,6 @@ namespace IxreVo
             ActivityIndicator.IsRunning = false;
             NavRevealed();
             return base.OnBackButtonPressed();
-        }
-#endregion
-
-#region TEXT CHANGES
-
-        public void Common_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (sender.Equals(Server))
-                ServerText = e.NewTextValue;
-
-            if (sender.Equals(APIKey))
-                APIKeyText = e.NewTextValue;
-
-            if (sender.Equals(UserName))
-                UserNameText = e.NewTextValue;
-
-            if (sender.Equals(Password))
-                PasswordText = e.NewTextValue;
-
-            if (sender.Equals(Terminal))
-                TerminalText = e.NewTextValue;
-        }
-#endregion
-
-
-        #region BARCODE SCANNING
-        public async void ShowScanDialog(object sender, EventArgs e)
-        {
-            if (checkRunning)
-                return;
-
-            try
-            {
-                checkRunning = true;
-                var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
-                if (status != PermissionStatus.Granted)
-                {
-                    if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera))
-                    {
-                        await DisplayAlert("Camera Permission Needed", "Connectivity needs the Camera Permission " + "to work with this feature", "OK");
-                    }
-
-                    status = await CrossPermissions.Current.RequestPermissionAsync(Permission.Camera);
-                }
-
-                if (status == PermissionStatus.Granted)
-                {
-                    //init scanner
-                    Options config = new Options();
-                    config.PossibleFormats = new List<BarcodeFormat>() { BarcodeFormat.QR_CODE };
-                    await Navigation.PushModalAsync(new ZXingScannerPage(null, config, this));
-
-                }
-                else
-                {
-                    checkRunning = false;
-                    await DisplayAlert("Unauthorized", "Camera Access Denied", "OK");
-                }
-            }
-            catch (Exception ex)
-            {
-                checkRunning = false;
-                await DisplayAlert("Exception", "Connect/ShowScanDialog error: " + ex, "OK");
-            }
-        }
-
-        #endregion
-
-        #region FUNTIONS
-
-        private void ActivateSelection(RealmBase item)
-        {
-            foreach (var i in (System.Collections.IEnumerable)listView.ItemsSource)
-            {
-                if(i is OptionModel)
-                    (i as OptionModel).Selected = false;
-                if (i is CompanyModel)
-                    (i as CompanyModel).Selected = false;
-            }
-            item.Selected = true;
         }
 #endregion
     }

@@ -131,7 +131,7 @@ namespace Dashboards
 
         private async Task ShowCardControlsDelegate(params object[] args)
         {
-            await rootPage.ShowPopup(new CardsResponsive.CardControlsPage(rootPage));
+            await ShowCardTabView();
         }
 
         private async void Webview_Navigating(object sender, WebNavigatingEventArgs e)

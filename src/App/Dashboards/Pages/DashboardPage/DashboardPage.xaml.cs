@@ -98,7 +98,7 @@ namespace Dashboards
 				}
 				var itemData = JArray.FromObject(reportData).ToObject<List<CustomDict>>();
 				LoadSavedCardSettings(false);
-				var convertedList = PerformStringCoversions(this, itemData, columnsFromShop);
+				var convertedList = PerformStringCoversions(itemData, columnsFromShop);
 				if (((List<CustomDict>)convertedList).Count != 0)
 				{
 					listView.ItemsSource = convertedList;

@@ -125,6 +125,7 @@ namespace IxreVo
         public AppData appdata => (AppData) _rootPage.BindingContext;
 
         private NavigationScreen _rootPage = (NavigationScreen)Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[0];
+        private NavigationScreen rootPage => _rootPage;
 
         public ConnectionPage()
         {

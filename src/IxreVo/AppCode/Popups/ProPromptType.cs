@@ -1,0 +1,8 @@
+namespace IxreVo
+{
+    public enum ProPromptType
+    {
+        HasResponseOptionsPrompt,
+        IsUserInputPrompt
+    }
+}
