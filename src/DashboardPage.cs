@@ -12,7 +12,6 @@ using System.Reflection;
 using System.IO;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using BarcodeScanner.XF;
 using Xamarin.Essentials;
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -1,6 +1,5 @@
 using IxreVo;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfRangeSlider.XForms;

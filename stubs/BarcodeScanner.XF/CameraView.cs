@@ -160,11 +160,3 @@ namespace GoogleVisionBarCodeScanner
         }
     }
 }
-
-// Only imported by usings (DashboardPage); the real package's types live in GoogleVisionBarCodeScanner.
-namespace BarcodeScanner.XF
-{
-    public static class Placeholder
-    {
-    }
-}

@@ -17,11 +17,3 @@ namespace Rg.Plugins.Popup.Pages
         }
     }
 }
-
-// Only imported by usings; no extension method is called.
-namespace Rg.Plugins.Popup.Extensions
-{
-    public static class Placeholder
-    {
-    }
-}

@@ -11,11 +11,3 @@ namespace Syncfusion.XForms.Buttons
         public bool IsThreeState { get; set; }
     }
 }
-
-// Only imported by a using (the OpenEdge ConnectionPage); nothing is called.
-namespace Syncfusion.Licensing
-{
-    public static class Placeholder
-    {
-    }
-}

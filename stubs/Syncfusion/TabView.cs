@@ -59,11 +59,3 @@ namespace Syncfusion.XForms.TabView
         public override IEnumerable<Element> LogicalChildren => Items.Select(i => i.Content).Where(c => c != null);
     }
 }
-
-// Only imported by a using (DashboardPage.2.xaml.cs); no real type lives here.
-namespace Syncfusion.SfTabView.XForms
-{
-    public static class Placeholder
-    {
-    }
-}

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfTabView.XForms;
 using IxreVo;
 using System.Runtime.CompilerServices;
 using Syncfusion.DataSource;

@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using IxreVo;
-using BarcodeScanner;
 
 
 namespace Dashboards
