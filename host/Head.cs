@@ -82,10 +82,16 @@ namespace Dashboards.Host
         /// <summary>The text screen: the top page, the popups above it, the alerts above all.</summary>
         public string Screen() => ui.IsCurrent ? BuildScreen() : OnUi(BuildScreen).GetAwaiter().GetResult();
 
-        string BuildScreen()
+        string BuildScreen() => BuildScreen(false);
+
+        /// <summary>With <paramref name="stack"/>, the pages under the top one come first (the splash at start).</summary>
+        string BuildScreen(bool stack)
         {
             var screen = new ScreenText();
             Page page = TopPage();
+            if (stack && Application.Current?.MainPage is NavigationPage navigation)
+                foreach (Page under in navigation.Navigation.NavigationStack.Where(p => p != page))
+                    screen.Page("page", under);
             if (page != null)
                 screen.Page("page", page);
             foreach (Page popup in PopupNavigation.Instance.PopupStack)
@@ -280,7 +286,7 @@ namespace Dashboards.Host
         public async Task<bool> RunLoop(TextReader input, TextWriter output, Task until = null)
         {
             await Settle();
-            output.WriteLine(Screen());
+            output.WriteLine(await OnUi(() => BuildScreen(true)));
             while (until == null || !until.IsCompleted)
             {
                 string line = input.ReadLine();
