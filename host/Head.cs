@@ -89,9 +89,14 @@ namespace Dashboards.Host
         {
             var screen = new ScreenText();
             Page page = TopPage();
+            string under = "";
             if (stack && Application.Current?.MainPage is NavigationPage navigation)
-                foreach (Page under in navigation.Navigation.NavigationStack.Where(p => p != page))
-                    screen.Page("page", under);
+                foreach (Page p in navigation.Navigation.NavigationStack.Where(p => p != page))
+                {
+                    var shown = new ScreenText();
+                    shown.Page("page", p);
+                    under += shown;
+                }
             if (page != null)
                 screen.Page("page", page);
             foreach (Page popup in PopupNavigation.Instance.PopupStack)
@@ -104,7 +109,7 @@ namespace Dashboards.Host
             }
             targets = screen.Targets;
             topLayer = screen.Layers;
-            return screen.ToString();
+            return under + screen;
         }
 
         static Page TopPage()
