@@ -52,7 +52,7 @@ namespace GoogleVisionBarCodeScanner
 
     public class CameraView : View
     {
-        private const int FrameInterval = 200;
+        private const int FrameInterval = 500; // slower than the head's 300 ms settle, so a scanning camera lets the screen settle
         private static CameraView active;
         private static Timer timer;
         private static readonly object frameLock = new object();

@@ -34,9 +34,16 @@ namespace SkiaSharp.Views.Forms
         private void Paint()
         {
             Interlocked.Exchange(ref invalidated, 0);
-            if (Width <= 0 || Height <= 0)
+            // Layouts here give their children no bounds (no measuring engine): a canvas in one takes the nearest laid-out ancestor's size.
+            double width = Width, height = Height;
+            for (Element e = Parent; (width <= 0 || height <= 0) && Parent is Layout && e is VisualElement v; e = e.Parent)
+            {
+                width = v.Width;
+                height = v.Height;
+            }
+            if (width <= 0 || height <= 0)
                 return;
-            var info = new SKImageInfo((int)Width, (int)Height);
+            var info = new SKImageInfo((int)width, (int)height);
             using (var surface = SKSurface.Create(info))
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
         }

@@ -34,6 +34,8 @@ namespace Dashboards
                 {
                     appdata.PanelColumns.Add(new PanelColumn() { FieldName = col.HeaderText, BindingPropertyName = col.DisplayBindingField });
                 }
+                if (dashSettings.ContainsKey(_APIDashPanelKey) && dashSettings[_APIDashPanelKey].CardContents != null)
+                    appdata.PanelColumns = dashSettings[_APIDashPanelKey].CardContents;
             }
 
             appdata.CardColumns = CardLayoutObj.numColumns;
@@ -85,6 +87,7 @@ namespace Dashboards
             {
                 dashSettings[_APIDashPanelKey].CardControlsDict.Remove(_orientationDeviceSplitKey);
             }
+            dashSettings[_APIDashPanelKey].CardContents = null;
 
             LoadSavedCardSettings(false);
 

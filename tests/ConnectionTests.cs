@@ -1,0 +1,181 @@
+using System.IO;
+using System.Threading.Tasks;
+using GoogleVisionBarCodeScanner;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SkiaSharp;
+using Xunit;
+
+namespace Dashboards.Tests
+{
+    public class ConnectionTests
+    {
+        static JObject Saved(AppSession app) => JObject.Parse(File.ReadAllText(app.Storage));
+
+        static void Shows(AppSession app, params string[] texts)
+        {
+            string screen = app.Screen();
+            foreach (string text in texts)
+                if (!screen.Contains(text))
+                    throw new Xunit.Sdk.XunitException($"no '{text}' on the screen:\n{screen}");
+        }
+
+        // Job 2: Connect is enabled only when complete; the EULA shows the first time, Cancel stays, Accept opens the Dashboard.
+        [Fact]
+        public async Task Connect_FirstTime_EulaCancelStays_AcceptOpensDashboardWithCompany()
+        {
+            using var app = await AppSession.Start();
+            await app.See("== page ConnectionPage ==");
+            await app.Type("Server", AppSession.ServerUrl);
+            await app.Type("APIKey", AppSession.ApiKey);
+            await app.Type("UserName", "jsmith");
+            Shows(app, "Connect: Connect.svg (disabled)");
+            await app.Type("Password", "Shop2024");
+            Shows(app, "Connect: Connect.svg\n");
+            await app.Tap("Connect");
+            await app.See("AcceptButton");
+            await app.Tap("CancelButton");
+            Assert.DoesNotContain("AcceptButton", app.Screen());
+            await app.Tap("Connect");
+            await app.See("AcceptButton");
+            await app.Tap("AcceptButton");
+            await app.See("== page DashboardPage ==");
+            await app.See("Dramerex Demo Manufacturing");
+            Assert.Equal(AppSession.ServerUrl, (string)Saved(app)["Server"]);
+            Assert.Contains("Dramerex Demo Manufacturing", (string)Saved(app)["companyDict"]);
+        }
+
+        [Fact]
+        public async Task HttpServer_IsRefused_UnlessAllowed()
+        {
+            using var app = await AppSession.Start("");
+            await app.Connect();
+            await app.See("Only secure (https://) connections are allowed.");
+            await app.TapText("OK");
+            Shows(app, "== page ConnectionPage ==");
+            Assert.DoesNotContain("AcceptButton", app.Screen());
+        }
+
+        [Fact]
+        public async Task WrongPassword_ShowsTheServersError_AndStays()
+        {
+            using var app = await AppSession.Start();
+            await app.Connect(password: "wrong");
+            await app.See("Invalid user name or password.");
+            await app.TapText("OK");
+            Shows(app, "== page ConnectionPage ==");
+            Assert.DoesNotContain("AcceptButton", app.Screen());
+            Assert.False(File.Exists(app.Storage) && Saved(app).ContainsKey("Server"));
+        }
+
+        [Fact]
+        public async Task NextStart_GoesStraightToTheDashboard_AndRelogsAfterServerRestart()
+        {
+            using var app = await AppSession.OnDashboard();
+            await AppSession.Start(reuse: app);
+            await app.See("== page DashboardPage ==");
+            Assert.DoesNotContain("ConnectionPage", app.Screen());
+            await app.See("AsOfDate: (11/4/2024)");
+            await AppSession.RestartServer();
+            await app.Tap("RefreshPanelLandscape");
+            Assert.True(await app.Head.WaitFor(s => s.Contains("AsOfDate: (") && !s.Contains("(11/4/2024)"), 20000), app.Screen());
+            Assert.DoesNotContain("Error", app.Screen());
+        }
+
+        // Job 12: a failed call shows the error, logs it and returns to the Connection page.
+        [Fact]
+        public async Task FailedCall_ShowsError_LogsIt_AndReturnsToConnectionPage()
+        {
+            using var app = await AppSession.Start();
+            await app.Connect(server: "http://127.0.0.1:1");
+            await app.See("== alert Error ==");
+            await app.Run("answer ok");
+            await app.See("== page ConnectionPage ==");
+            Assert.Contains("Connection refused", (string)Saved(app)["errorLog"]);
+        }
+
+        // Job 3: saved companies of the API key listed; pick fills; New adds; Delete asks and removes; Undo restores.
+        [Fact]
+        public async Task Companies_PickFillsFields_NewDeleteUndo()
+        {
+            var app = new AppSession();
+            var company = new { CompanyInfo = "Alpha Works", APIKey = AppSession.ApiKey, Server = "https://alpha.example", Username = "jsmith", Password = "a" };
+            var other = new { CompanyInfo = "Beta Plant", APIKey = AppSession.ApiKey, Server = "https://beta.example", Username = "viewer", Password = "b" };
+            File.WriteAllText(app.Storage, JsonConvert.SerializeObject(new
+            {
+                APIKey = AppSession.ApiKey,
+                companyDict = JsonConvert.SerializeObject(new JObject { [AppSession.ApiKey.ToLower()] = JArray.FromObject(new[] { other, company }) })
+            }));
+            using var _ = await AppSession.Start(reuse: app);
+            await app.See("Beta Plant");
+            Shows(app, "#0* CustomLabel: Alpha Works", "CustomEntry Server: [https://alpha.example]");
+            await app.Run($"pick {app.Line("listView")} 1");
+            Shows(app, "CustomEntry Server: [https://beta.example]", "CustomEntry UserName: [viewer]");
+            await app.Run($"pick {app.Line("listView")} 0");
+            Shows(app, "CustomEntry Server: [https://alpha.example]", "CustomEntry UserName: [jsmith]");
+            await app.Tap("Minus");
+            await app.See("== alert Warning ==");
+            await app.Run("answer yes");
+            Assert.DoesNotContain("Alpha Works", app.Screen());
+            Shows(app, "#0* CustomLabel: Beta Plant", "CustomEntry Server: [https://beta.example]");
+            await app.Tap("Plus");
+            Shows(app, "#1* CustomLabel: New Company", "CustomEntry APIKey: []");
+            await app.Tap("Undo");
+            Shows(app, "#0* CustomLabel: Alpha Works", "#1 CustomLabel: Beta Plant", "CustomEntry Server: [https://alpha.example]");
+            Assert.DoesNotContain("New Company", app.Screen());
+        }
+
+        // Job 4: the page comes back in the chosen language; About shows the app's name and version.
+        [Fact]
+        public async Task ChangeLanguage_SpanishThenFrench_AndAbout()
+        {
+            using var app = await AppSession.Start();
+            await app.See("== page ConnectionPage ==");
+            await app.Tap("Options");
+            await app.TapText("Change Language");
+            await app.Tap("Spanish");
+            await app.See("Label: Servidor");
+            await app.Tap("Options");
+            await app.TapText("Cambiar idioma");
+            await app.Tap("French");
+            await app.See("Label: Mot de passe");
+            await app.Tap("Options");
+            await app.TapText("propos");
+            await app.See("== page AboutPage ==");
+            Shows(app, "AppName: Dashboards", "Version: 1.0.0");
+        }
+
+        // Job 5: Start scan reads "server|user|key|terminal" from the camera into the fields; Cancel leaves them; torch toggles.
+        [Fact]
+        public async Task Scan_FillsFields_CancelLeavesThem_TorchToggles()
+        {
+            string image = Path.Combine(Path.GetTempPath(), "dashboards-qr-" + System.Guid.NewGuid().ToString("N") + ".png");
+            var matrix = new ZXing.QrCode.QRCodeWriter().encode("https://e2.example|jsmith|" + AppSession.ApiKey + "|T1", ZXing.BarcodeFormat.QR_CODE, 300, 300);
+            using (var bitmap = new SKBitmap(matrix.Width, matrix.Height))
+            {
+                for (int x = 0; x < matrix.Width; x++)
+                    for (int y = 0; y < matrix.Height; y++)
+                        bitmap.SetPixel(x, y, matrix[x, y] ? SKColors.Black : SKColors.White);
+                File.WriteAllBytes(image, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            }
+            using var app = await AppSession.Start("--allow-http --camera " + image);
+            await app.See("== page ConnectionPage ==");
+            await app.Type("Server", "https://mine.example");
+            await app.Tap("Scanner");
+            await app.Tap("TorchOff");
+            Assert.True(Methods.IsTorchOn());
+            await app.Tap("TorchOn");
+            Assert.False(Methods.IsTorchOn());
+            await app.Tap("TorchOff");
+            await app.Tap("Cancel");
+            Assert.False(Methods.IsTorchOn());
+            Assert.DoesNotContain("== popup", app.Screen());
+            Shows(app, "CustomEntry Server: [https://mine.example]");
+            await app.Tap("Scanner");
+            await app.Tap("Start_Scan");
+            await app.See("CustomEntry Server: [https://e2.example]");
+            Shows(app, "CustomEntry UserName: [jsmith]", $"CustomEntry APIKey: [{AppSession.ApiKey}]");
+            File.Delete(image);
+        }
+    }
+}
