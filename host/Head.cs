@@ -21,7 +21,7 @@ namespace Dashboards.Host
     /// </summary>
     public class Head
     {
-        public const string Help = "commands: tap N | type N TEXT | enter N | pick N INDEX | slide N VALUE | answer yes|no|ok | back | screen | wait TEXT | quit";
+        public const string Help = "commands: tap N | type N TEXT | enter N | pick N INDEX | drag N FROM TO | slide N VALUE | answer yes|no|ok | back | screen | wait TEXT | quit";
 
         sealed class Alert
         {
@@ -158,6 +158,7 @@ namespace Dashboards.Host
                 case "enter":
                 case "type":
                 case "pick":
+                case "drag":
                 case "slide":
                     if (words.Length < 2 || !int.TryParse(words[1], out int n) || (verb != "tap" && verb != "enter" && words.Length < 3))
                         return Help;
@@ -224,6 +225,10 @@ namespace Dashboards.Host
                     return null;
                 case "slide" when target.Element is SfRangeSlider slider && double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out double value):
                     slider.Move(value);
+                    return null;
+                case "drag" when (target.Element as SfListView ?? target.List) is SfListView dragged:
+                    int[] move = argument.Split(' ').Select(int.Parse).ToArray();
+                    dragged.Drag(move[0], move[1]);
                     return null;
                 case "pick" when int.TryParse(argument, out int index):
                     SfListView list = target.Element as SfListView ?? target.List;

@@ -55,10 +55,13 @@ namespace Dashboards.Tests
 
         public string Screen() => Head.Screen();
 
-        /// <summary>The line number of the first element of the given field name (or, with text:, the first line holding the text).</summary>
-        public int Line(string field, string text = null)
+        /// <summary>The line number of the first (or last) element of the given field name (or, with text:, line holding the text).</summary>
+        public int Line(string field, string text = null, bool last = false)
         {
-            foreach (string line in Screen().Split('\n'))
+            string[] lines = Screen().Split('\n');
+            if (last)
+                Array.Reverse(lines);
+            foreach (string line in lines)
             {
                 Match m = Regex.Match(line, @"^\s*(\d+) (?:#\d+\*? )?\S+(?: (\S+))?: (.*)$");
                 if (m.Success && (text == null ? m.Groups[2].Value == field : m.Groups[3].Value.Contains(text)))

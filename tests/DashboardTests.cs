@@ -142,11 +142,13 @@ namespace Dashboards.Tests
             await Slide(app, "ColumnSlider", 3);
             await Slide(app, "FontSizeSlider", 21);
             await app.TapText("[x]");
+            await app.Run($"drag {app.Line("listView", last: true)} 5 0");
             await app.Tap("Save");
             Assert.DoesNotContain("Customer:", app.Screen());
             await AppSession.Start(reuse: app);
             await app.See("Acme Tooling");
             Assert.DoesNotContain("Customer:", app.Screen());
+            Assert.True(app.Screen().IndexOf("Weight:") < app.Screen().IndexOf("Acme Tooling"));
             await app.Tap("CardControls");
             Assert.Contains("ColumnValue: 3 Columns", app.Screen());
             Assert.Contains("FontSizeValue: Large", app.Screen());
