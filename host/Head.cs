@@ -21,7 +21,7 @@ namespace Dashboards.Host
     /// </summary>
     public class Head
     {
-        public const string Help = "commands: tap N | type N TEXT | enter N | pick N INDEX | drag N FROM TO | slide N VALUE | answer yes|no|ok | back | screen | wait TEXT | quit";
+        public const string Help = "commands: tap N | type N TEXT | enter N | pick N INDEX | drag N FROM TO | slide N VALUE | keys TEXT | answer yes|no|ok | back | screen | wait TEXT | quit";
 
         sealed class Alert
         {
@@ -148,6 +148,11 @@ namespace Dashboards.Host
                     if (!await WaitFor(s => s.Contains(wanted)))
                         return $"timed out waiting for \"{wanted}\"\n" + Screen();
                     return Screen();
+                case "keys":
+                    if (words.Length < 2)
+                        return Help;
+                    error = await OnUi(() => Keys(command.Trim().Substring(4).Trim()));
+                    break;
                 case "answer":
                     error = await OnUi(() => Answer(words.Length > 1 ? words[1].ToLowerInvariant() : ""));
                     break;
@@ -172,6 +177,16 @@ namespace Dashboards.Host
                 return error;
             await Settle();
             return Screen();
+        }
+
+        /// <summary>A keyboard (or a scanner that types) sends TEXT and Enter to the focused entry.</summary>
+        string Keys(string text)
+        {
+            if (!(DeviceHost.Focused is Entry entry))
+                return "no entry has the keyboard";
+            entry.Text = text;
+            entry.SendCompleted();
+            return null;
         }
 
         string Answer(string answer)

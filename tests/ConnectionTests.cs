@@ -172,6 +172,9 @@ namespace Dashboards.Tests
             Assert.DoesNotContain("== popup", app.Screen());
             Shows(app, "CustomEntry Server: [https://mine.example]");
             await app.Tap("Scanner");
+            await app.Run("keys https://typed.example|viewer|" + AppSession.ApiKey + "|T2");
+            Shows(app, "CustomEntry Server: [https://typed.example]", "CustomEntry UserName: [viewer]");
+            await app.Tap("Scanner");
             await app.Tap("Start_Scan");
             await app.See("CustomEntry Server: [https://e2.example]");
             Shows(app, "CustomEntry UserName: [jsmith]", $"CustomEntry APIKey: [{AppSession.ApiKey}]");

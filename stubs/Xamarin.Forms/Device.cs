@@ -98,6 +98,7 @@ namespace Xamarin.Forms
         public static string PropertiesFile;
         public static Size ScreenSize;
         public static SynchronizationContext MainThread;
+        public static VisualElement Focused;            // the element that has the keyboard
 
         public static void RegisterEffect(string effectId, Func<PlatformEffect> factory)
         {

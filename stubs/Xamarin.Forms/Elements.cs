@@ -163,7 +163,11 @@ namespace Xamarin.Forms
             }
         }
 
-        public bool Focus() => true;
+        public bool Focus()
+        {
+            DeviceHost.Focused = this;
+            return true;
+        }
 
         protected virtual SizeRequest OnMeasure(double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(WidthRequest >= 0 ? WidthRequest : widthConstraint, HeightRequest >= 0 ? HeightRequest : heightConstraint));
