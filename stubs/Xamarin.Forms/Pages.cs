@@ -210,11 +210,13 @@ namespace Xamarin.Forms
 
         internal override Element ShownChild => modals.LastOrDefault() ?? CurrentPage;
 
-        internal Task Push(Page page)
+        internal Task Push(Page page) => Show(stack, page);
+
+        Task Show(List<Page> pages, Page page)
         {
             Page covered = (Page)ShownChild;
             page.Parent = this;
-            stack.Add(page);
+            pages.Add(page);
             covered?.SendDisappearing();
             DeviceHost.Show(page);
             return Task.CompletedTask;
@@ -256,15 +258,7 @@ namespace Xamarin.Forms
             stack.Insert(stack.IndexOf(before), page);
         }
 
-        internal Task PushModal(Page page)
-        {
-            Page covered = (Page)ShownChild;
-            page.Parent = this;
-            modals.Add(page);
-            covered?.SendDisappearing();
-            DeviceHost.Show(page);
-            return Task.CompletedTask;
-        }
+        internal Task PushModal(Page page) => Show(modals, page);
 
         internal Task<Page> PopModal()
         {

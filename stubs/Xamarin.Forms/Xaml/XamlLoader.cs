@@ -269,15 +269,8 @@ namespace Xamarin.Forms.Xaml
         internal void SetMember(object obj, string name, object value)
         {
             var type = obj.GetType();
-            var bindable = FindBindableProperty(type, name);
-            if (bindable != null && obj is BindableObject bindableObject)
-            {
-                if (value is BindingBase binding)
-                    bindableObject.SetBinding(bindable, binding);
-                else
-                    bindableObject.SetValue(bindable, Convert(value, bindable.ReturnType, obj));
+            if (SetBindable(obj, FindBindableProperty(type, name), value))
                 return;
-            }
             var property = FindProperty(type, name);
             if (property == null || !property.CanWrite)
                 throw new InvalidOperationException("XAML: no settable property " + name + " on " + type);
@@ -286,17 +279,21 @@ namespace Xamarin.Forms.Xaml
             property.SetValue(obj, Convert(value, property.PropertyType, obj));
         }
 
+        static bool SetBindable(object obj, BindableProperty bindable, object value)
+        {
+            if (bindable == null || !(obj is BindableObject bindableObject))
+                return false;
+            if (value is BindingBase binding)
+                bindableObject.SetBinding(bindable, binding);
+            else
+                bindableObject.SetValue(bindable, Convert(value, bindable.ReturnType, obj));
+            return true;
+        }
+
         static void SetAttached(object obj, Type owner, string name, object value)
         {
-            var bindable = StaticMember(owner, name + "Property") as BindableProperty;
-            if (bindable != null && obj is BindableObject bindableObject)
-            {
-                if (value is BindingBase binding)
-                    bindableObject.SetBinding(bindable, binding);
-                else
-                    bindableObject.SetValue(bindable, Convert(value, bindable.ReturnType, obj));
+            if (SetBindable(obj, StaticMember(owner, name + "Property") as BindableProperty, value))
                 return;
-            }
             var setter = owner.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)
                 .FirstOrDefault(m => m.Name == "Set" + name && m.GetParameters().Length == 2)
                 ?? throw new InvalidOperationException("XAML: no attached property " + owner.Name + "." + name);
