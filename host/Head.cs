@@ -316,7 +316,10 @@ namespace Dashboards.Host
             {
                 string line = input.ReadLine();
                 if (line == null || line.Trim() == "quit")
+                {
+                    await OnUi(() => Application.Current?.SendSleep()); // the app leaves the screen
                     return false;
+                }
                 if (line.Trim() == "")
                     continue;
                 output.WriteLine("> " + line.Trim());

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using SfCheckBox = Syncfusion.XForms.Buttons.SfCheckBox;
 using SfListView = Syncfusion.ListView.XForms.SfListView;
 using SfNavigationDrawer = Syncfusion.SfNavigationDrawer.XForms.SfNavigationDrawer;
+using SfPdfViewer = Syncfusion.SfPdfViewer.XForms.SfPdfViewer;
 using SfRangeSlider = Syncfusion.SfRangeSlider.XForms.SfRangeSlider;
 
 namespace Dashboards.Host
@@ -81,11 +82,22 @@ namespace Dashboards.Host
             }
             else
             {
-                foreach (Element child in children.ToList())
-                    Walk(child, list, index, itemDepth, prefix);
+                List<Element> siblings = children.ToList();
+                for (int i = 0; i < siblings.Count; i++)
+                    if (!(e is Grid) || !siblings.Skip(i + 1).Any(over => Covers(over, siblings[i])))
+                        Walk(siblings[i], list, index, itemDepth, prefix);
             }
             path.RemoveAt(path.Count - 1);
         }
+
+        /// <summary>A visible view with a background colour, filling its grid cell, hides what lies under it in that cell.</summary>
+        static bool Covers(Element over, Element under) =>
+            over is View v && v.IsVisible && v.Opacity > 0 && v.BackgroundColor.A > 0 && Fills(v.HorizontalOptions) && Fills(v.VerticalOptions) && Cell(over).Equals(Cell(under));
+
+        static bool Fills(LayoutOptions options) => options.Equals(LayoutOptions.Fill) || options.Equals(LayoutOptions.FillAndExpand);
+
+        static (object, object, object, object) Cell(Element e) =>
+            (e.GetValue(Grid.RowProperty), e.GetValue(Grid.ColumnProperty), e.GetValue(Grid.RowSpanProperty), e.GetValue(Grid.ColumnSpanProperty));
 
         static string Describe(Element e)
         {
@@ -108,6 +120,8 @@ namespace Dashboards.Host
                     return checkBox.IsChecked == true ? "[x]" : "[ ]";
                 case SfRangeSlider slider:
                     return $"{slider.Value} ({slider.Minimum}..{slider.Maximum})";
+                case SfPdfViewer pdf:
+                    return pdf.InputFileStream == null ? null : $"pdf, {pdf.InputFileStream.Length} bytes";
                 case WebView web:
                     return "web: " + WebTitle(web);
                 case ActivityIndicator busy:

@@ -34,6 +34,9 @@ namespace Dashboards.Tests
             Shows(app, "Connect: Connect.svg\n");
             await app.Tap("Connect");
             await app.See("AcceptButton");
+            using var client = new System.Net.Http.HttpClient();
+            client.DefaultRequestHeaders.Add("APIKey", AppSession.ApiKey);
+            Shows(app, $"pdf, {(await client.GetByteArrayAsync(AppSession.ServerUrl + "/api/eula")).Length} bytes");
             await app.Tap("CancelButton");
             Assert.DoesNotContain("AcceptButton", app.Screen());
             await app.Tap("Connect");
@@ -125,7 +128,7 @@ namespace Dashboards.Tests
             Assert.DoesNotContain("New Company", app.Screen());
         }
 
-        // Job 4: the page comes back in the chosen language; About shows the app's name and version.
+        // Job 4: the page comes back in the chosen language, also after quitting and starting again; About shows the app's name and version.
         [Fact]
         public async Task ChangeLanguage_SpanishThenFrench_AndAbout()
         {
@@ -138,6 +141,9 @@ namespace Dashboards.Tests
             await app.Tap("Options");
             await app.TapText("Cambiar idioma");
             await app.Tap("French");
+            await app.See("Label: Mot de passe");
+            await app.Head.RunLoop(new StringReader("quit"), TextWriter.Null);
+            await AppSession.Start(reuse: app);
             await app.See("Label: Mot de passe");
             await app.Tap("Options");
             await app.TapText("propos");

@@ -62,7 +62,7 @@ namespace Dashboards.Tests
             Assert.DoesNotContain("Acme Tooling", app.Screen());
         }
 
-        // An empty panel shows "no data" and no card settings.
+        // An empty panel shows "no data", no card settings and none of the previous cards; they come back with rows.
         [Fact]
         public async Task EmptyPanel_ShowsNoData()
         {
@@ -70,6 +70,9 @@ namespace Dashboards.Tests
             await Pick(app, "Late Jobs");
             await app.See("No data");
             Assert.DoesNotContain("CardControls", app.Screen());
+            Assert.DoesNotContain("Acme Tooling", app.Screen());
+            await Pick(app, "Open Orders");
+            await app.See("Acme Tooling");
         }
 
         // Job 7: the drawer opens and closes, collapses and expands all dashboards, and a pick shows that panel.

@@ -82,7 +82,7 @@ namespace IxreVoExample
             {
                 View view = createView();
                 var dialog = new PopupDialog<string>(view, false, false);
-                EventHandler answered = (sender, e) => dialog.PageClosedTaskCompletionSource.TrySetResult((string)sender);
+                EventHandler answered = (sender, e) => dialog.PageClosedTaskCompletionSource.TrySetResult((string)sender ?? ""); // nothing typed is an answer too
                 if (view is PromptDialog prompt)
                     prompt.OptionEventHandler += answered;
                 else if (view is FullScreenImageView image)

@@ -60,6 +60,9 @@ namespace Xamarin.Forms
             }
             return Task.CompletedTask;
         }
+
+        // The head sends sleep when the app leaves the screen; Properties are saved then.
+        public void SendSleep() => SavePropertiesAsync();
     }
 
     public class Page : VisualElement
