@@ -51,7 +51,7 @@ namespace Dashboards.Host
 
         void Walk(Element e, SfListView list, int index, int itemDepth, string prefix)
         {
-            if (e is VisualElement v && (!v.IsVisible || v.Opacity <= 0))
+            if (!Shown(e))
                 return;
             AddNames(e);
             path.Add(e);
@@ -90,9 +90,11 @@ namespace Dashboards.Host
             path.RemoveAt(path.Count - 1);
         }
 
+        static bool Shown(Element e) => !(e is VisualElement v) || (v.IsVisible && v.Opacity > 0);
+
         /// <summary>A visible view with a background colour, filling its grid cell, hides what lies under it in that cell.</summary>
         static bool Covers(Element over, Element under) =>
-            over is View v && v.IsVisible && v.Opacity > 0 && v.BackgroundColor.A > 0 && Fills(v.HorizontalOptions) && Fills(v.VerticalOptions) && Cell(over).Equals(Cell(under));
+            over is View v && Shown(v) && v.BackgroundColor.A > 0 && Fills(v.HorizontalOptions) && Fills(v.VerticalOptions) && Cell(over).Equals(Cell(under));
 
         static bool Fills(LayoutOptions options) => options.Equals(LayoutOptions.Fill) || options.Equals(LayoutOptions.FillAndExpand);
 
