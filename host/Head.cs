@@ -48,6 +48,7 @@ namespace Dashboards.Host
             if (options.DenyCamera)
                 PermissionTable.Denied.Add(Permission.Camera);
             Camera.ImageFile = options.Camera;
+            Xamarin.Essentials.SecureStorage.StorageFile = options.Keystore;
             IxreVo.AppData.AllowInsecureDefault = options.AllowHttp;
             PlatformServices.Register(options);
             head.OnUi(() =>
@@ -242,13 +243,20 @@ namespace Dashboards.Host
                     slider.Move(value);
                     return null;
                 case "drag" when (target.Element as SfListView ?? target.List) is SfListView dragged:
-                    int[] move = argument.Split(' ').Select(int.Parse).ToArray();
-                    dragged.Drag(move[0], move[1]);
+                    string[] move = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (move.Length != 2 || !int.TryParse(move[0], out int from) || !int.TryParse(move[1], out int to))
+                        return Help;
+                    int count = dragged.DataSource.DisplayItems.Count;
+                    if (from < 0 || from >= count || to < 0 || to >= count)
+                        return $"line {n} has items 0 to {count - 1}";
+                    dragged.Drag(from, to);
                     return null;
                 case "pick" when int.TryParse(argument, out int index):
                     SfListView list = target.Element as SfListView ?? target.List;
                     if (list == null)
                         return $"line {n} is not a list";
+                    if (index < 0 || index >= list.DataSource.DisplayItems.Count)
+                        return $"line {n} has items 0 to {list.DataSource.DisplayItems.Count - 1}";
                     list.Pick(index);
                     return null;
                 case "tap":

@@ -12,6 +12,7 @@ namespace Dashboards.Host
         public bool Tablet { get; set; }
         public bool Landscape { get; set; }
         public string Storage { get; set; } = Path.GetFullPath("dashboards-properties.json");
+        public string Keystore => Path.ChangeExtension(Storage, ".keystore");
         public string Camera { get; set; }
         public bool AllowHttp { get; set; }
         public bool DenyCamera { get; set; }

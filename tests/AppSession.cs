@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Dashboards.Host;
@@ -37,11 +38,19 @@ namespace Dashboards.Tests
                 server = await E2Server.StartAsync(port, Path.Combine(AppContext.BaseDirectory, "e2data.json"));
         }
 
-        public static async Task RestartServer()
+        /// <summary>Restarts the server, which forgets its sessions; <paramref name="edit"/> changes its data file for this run.</summary>
+        public static async Task RestartServer(Action<JsonNode> edit = null)
         {
             await server.StopAsync();
             server = null;
-            await StartServer();
+            string data = Path.Combine(AppContext.BaseDirectory, "e2data.json");
+            if (edit != null)
+            {
+                JsonNode node = JsonNode.Parse(File.ReadAllText(data));
+                edit(node);
+                File.WriteAllText(data = Path.GetTempFileName(), node.ToJsonString());
+            }
+            server = await E2Server.StartAsync(port, data);
         }
 
         public static async Task<AppSession> Start(string options = "--allow-http", AppSession reuse = null)
@@ -106,6 +115,7 @@ namespace Dashboards.Tests
         {
             Head?.Stop();
             File.Delete(Storage);
+            File.Delete(Path.ChangeExtension(Storage, ".keystore"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using GoogleVisionBarCodeScanner;
 using Newtonsoft.Json;
@@ -46,6 +47,7 @@ namespace Dashboards.Tests
             await app.See("Dramerex Demo Manufacturing");
             Assert.Equal(AppSession.ServerUrl, (string)Saved(app)["Server"]);
             Assert.Contains("Dramerex Demo Manufacturing", (string)Saved(app)["companyDict"]);
+            Assert.DoesNotContain("Shop2024", File.ReadAllText(app.Storage));
         }
 
         [Fact]
@@ -83,6 +85,21 @@ namespace Dashboards.Tests
             await app.Tap("RefreshPanelLandscape");
             Assert.True(await app.Head.WaitFor(s => s.Contains("AsOfDate: (") && !s.Contains("(11/4/2024)"), 20000), app.Screen());
             Assert.DoesNotContain("Error", app.Screen());
+            // A log-in again that the server refuses shows its error and the Connection page, the password still filled in.
+            try
+            {
+                await AppSession.RestartServer(data => data["users"][0]["password"] = "Changed1");
+                await app.Tap("RefreshPanelLandscape");
+                await app.See("Unable to Login: Invalid user name or password.");
+                while (app.Screen().Contains("== alert"))
+                    await app.Run("answer ok");
+                await app.See("== page ConnectionPage ==");
+                Shows(app, "CustomEntry UserName: [jsmith]", "CustomEntry Password: [********]");
+            }
+            finally
+            {
+                await AppSession.RestartServer();
+            }
         }
 
         // Job 12: a failed call shows the error, logs it and returns to the Connection page.
@@ -95,6 +112,26 @@ namespace Dashboards.Tests
             await app.Run("answer ok");
             await app.See("== page ConnectionPage ==");
             Assert.Contains("Connection refused", (string)Saved(app)["errorLog"]);
+            // A panel that the server refuses after the drawer was loaded.
+            await app.Connect();
+            await app.See("AcceptButton");
+            await app.Tap("AcceptButton");
+            await app.See("Acme Tooling");
+            try
+            {
+                await AppSession.RestartServer(data => data["users"][0]["menu"] = new JsonArray(1, 3));
+                await app.Tap("DashTab");
+                await app.TapText("Expand.svg");
+                await app.TapText("On-Time Delivery");
+                await app.See("You do not have access to this dashboard.");
+                await app.Run("answer ok");
+                await app.See("== page ConnectionPage ==");
+                Assert.Contains("You do not have access to this dashboard.", (string)Saved(app)["errorLog"]);
+            }
+            finally
+            {
+                await AppSession.RestartServer();
+            }
         }
 
         // Job 3: saved companies of the API key listed; pick fills; New adds; Delete asks and removes; Undo restores.

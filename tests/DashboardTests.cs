@@ -145,7 +145,12 @@ namespace Dashboards.Tests
             await Slide(app, "ColumnSlider", 3);
             await Slide(app, "FontSizeSlider", 21);
             await app.TapText("[x]");
-            await app.Run($"drag {app.Line("listView", last: true)} 5 0");
+            int list = app.Line("listView", last: true);
+            Assert.Equal(Host.Head.Help, await app.Run($"drag {list} 5"));
+            Assert.Equal(Host.Head.Help, await app.Run($"drag {list} five 0"));
+            Assert.Equal($"line {list} has items 0 to 5", await app.Run($"drag {list} 6 0"));
+            Assert.Equal($"line {list} has items 0 to 5", await app.Run($"pick {list} 6"));
+            await app.Run($"drag {list}  5  0");
             await app.Tap("Save");
             Assert.DoesNotContain("Customer:", app.Screen());
             await AppSession.Start(reuse: app);

@@ -76,7 +76,7 @@ namespace Dashboards
         {
            
                 ShowHideBusy(true);
-                HandleData(await rootPage.AttemptServiceCall<ServerResponse<string>>(Service.RefreshDashboardPanel<string>, CurrentPanel.DashID, CurrentPanel.PanelID, isiOS), JSFunction.RefreshPanel); ;
+                await HandleData(await rootPage.AttemptServiceCall<ServerResponse<string>>(Service.RefreshDashboardPanel<string>, CurrentPanel.DashID, CurrentPanel.PanelID, isiOS), JSFunction.RefreshPanel); ;
             
         }
     }

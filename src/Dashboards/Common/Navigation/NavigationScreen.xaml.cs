@@ -113,9 +113,9 @@ namespace IxreVo
                         data.UserName = Xamarin.Forms.Application.Current.Properties["UserName"] as string;
                     }
 
-                    if (Xamarin.Forms.Application.Current.Properties.ContainsKey("PlainTextPassword"))
+                    if (await Xamarin.Essentials.SecureStorage.GetAsync("PlainTextPassword") is string password)
                     {
-                        data.Password = Xamarin.Forms.Application.Current.Properties["PlainTextPassword"] as string;
+                        data.Password = password;
                     }
 
                     bool isEULAAccepted = Service.CheckIsEulaAccepted();
@@ -307,10 +307,7 @@ namespace IxreVo
             {
                 try
                 {
-                    Task.Run(async () =>
-                    {
-                        await HandleLogin();
-                    }).Wait();
+                    await HandleLogin();
 
                     result = await requestFunction(functionArgs);
                 }

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Newtonsoft.Json;
 
 namespace IxreVo
 {
@@ -10,6 +11,7 @@ namespace IxreVo
         public string Server { get; set; }
         public string Terminal { get; set; }
         public string Username { get; set; }
+        [JsonIgnore] // kept in secure storage
         public string Password { get; set; }
     }
 

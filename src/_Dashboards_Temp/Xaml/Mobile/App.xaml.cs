@@ -172,7 +172,7 @@ namespace Dashboards
                 var PanelID = dash.PanelID;
 
                 var response = await rootPage.AttemptServiceCall(Service.GetDashboardPanelHTML<string>, DashID, PanelID, isiOS);
-                HandleData(response, JSFunction.None);
+                await HandleData(response, JSFunction.None);
                 firstAppearance = false;
             }
         }
@@ -243,7 +243,7 @@ namespace Dashboards
             }
             HeaderLabel.Text = panel.PanelTitle;
             var response = await rootPage.AttemptServiceCall(Service.GetDashboardPanelHTML<string>, panel.DashID, panel.PanelID, isiOS);
-            HandleData(response, JSFunction.None);
+            await HandleData(response, JSFunction.None);
         }
 
         public void ShowHideBusy(bool busy)

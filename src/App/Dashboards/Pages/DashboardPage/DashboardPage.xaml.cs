@@ -17,7 +17,7 @@ namespace Dashboards
 {
 	public partial class DashboardPage : ContentPage
 	{
-		async void HandleData(ServerResponse<string> sr, JSFunction func)
+		async Task HandleData(ServerResponse<string> sr, JSFunction func)
 		{
 			currentJSFunction = func;
 			if (sr.IsSuccess)

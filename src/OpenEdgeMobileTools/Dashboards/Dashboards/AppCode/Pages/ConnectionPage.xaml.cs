@@ -120,6 +120,9 @@ namespace IxreVo
 
         private string dictKey => APIKey.Text.ToLower();
 
+        // A saved company's password is kept in the device's secure storage, not in the company list
+        private static string PasswordKey(CompanyData company) => "Password|" + company.APIKey + "|" + company.Server + "|" + company.Username;
+
         public AppData appdata => (AppData) _rootPage.BindingContext;
 
         private NavigationScreen _rootPage = (NavigationScreen)Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[0];
@@ -389,7 +392,8 @@ namespace IxreVo
             Xamarin.Forms.Application.Current.Properties["APIKey"] = data.APIKey;
             Xamarin.Forms.Application.Current.Properties["UserName"] = data.UserName;
             Xamarin.Forms.Application.Current.Properties["Terminal"] = data.Terminal;
-            Xamarin.Forms.Application.Current.Properties["PlainTextPassword"] = Password.Text;
+            Xamarin.Forms.Application.Current.Properties.Remove("PlainTextPassword");
+            SecureStorage.SetAsync("PlainTextPassword", Password.Text);
             Xamarin.Forms.Application.Current.Properties["Password"] = password;
             CompanyData company = new CompanyData
             {
@@ -400,6 +404,7 @@ namespace IxreVo
                 Password = data.Password,
                 CompanyInfo = (string) info["companyInfo"]
             };
+            SecureStorage.SetAsync(PasswordKey(company), company.Password);
 
             // Store, or append this information in the correct location
             if (CompanyList.Any())
@@ -560,9 +565,9 @@ namespace IxreVo
                     {
                         UserName.Text = Xamarin.Forms.Application.Current.Properties["UserName"] as string;
                     }
-                    if (Xamarin.Forms.Application.Current.Properties.ContainsKey("PlainTextPassword"))
+                    if (await SecureStorage.GetAsync("PlainTextPassword") is string password)
                     {
-                        Password.Text = Xamarin.Forms.Application.Current.Properties["PlainTextPassword"] as string;
+                        Password.Text = password;
                     }
 
                     EnterNewCompanyMode(null, null);
@@ -577,6 +582,10 @@ namespace IxreVo
                             CompanyList = new ObservableCollection<CompanyData>(CompanyDict[dictKey]
                                 .OrderBy((x) => x.CompanyInfo)
                                 .ToList());
+                            foreach (CompanyData company in CompanyList)
+                            {
+                                company.Password = await SecureStorage.GetAsync(PasswordKey(company));
+                            }
                             listView.ItemsSource = null;
                             listView.ItemsSource = CompanyList;
                             try
