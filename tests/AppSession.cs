@@ -24,6 +24,7 @@ namespace Dashboards.Tests
         public Head Head { get; private set; }
         public string Storage { get; } = Path.Combine(Path.GetTempPath(), "dashboards-test-" + Guid.NewGuid().ToString("N") + ".json");
         public static string ServerUrl => "http://127.0.0.1:" + port;
+        static string DataFile => Path.Combine(AppContext.BaseDirectory, "e2data.json");
 
         public static async Task StartServer()
         {
@@ -35,7 +36,7 @@ namespace Dashboards.Tests
                 listener.Stop();
             }
             if (server == null)
-                server = await E2Server.StartAsync(port, Path.Combine(AppContext.BaseDirectory, "e2data.json"));
+                server = await E2Server.StartAsync(port, DataFile);
         }
 
         /// <summary>Restarts the server, which forgets its sessions; <paramref name="edit"/> changes its data file for this run.</summary>
@@ -43,14 +44,17 @@ namespace Dashboards.Tests
         {
             await server.StopAsync();
             server = null;
-            string data = Path.Combine(AppContext.BaseDirectory, "e2data.json");
-            if (edit != null)
+            if (edit == null)
             {
-                JsonNode node = JsonNode.Parse(File.ReadAllText(data));
-                edit(node);
-                File.WriteAllText(data = Path.GetTempFileName(), node.ToJsonString());
+                await StartServer();
+                return;
             }
-            server = await E2Server.StartAsync(port, data);
+            JsonNode node = JsonNode.Parse(File.ReadAllText(DataFile));
+            edit(node);
+            string edited = Path.GetTempFileName();
+            File.WriteAllText(edited, node.ToJsonString());
+            server = await E2Server.StartAsync(port, edited);
+            File.Delete(edited); // read at start
         }
 
         public static async Task<AppSession> Start(string options = "--allow-http", AppSession reuse = null)
@@ -115,7 +119,8 @@ namespace Dashboards.Tests
         {
             Head?.Stop();
             File.Delete(Storage);
-            File.Delete(Path.ChangeExtension(Storage, ".keystore"));
+            if (Head != null)
+                File.Delete(Head.Options.Keystore);
         }
     }
 }
