@@ -12,7 +12,7 @@ namespace Dashboards
     public partial class CardContentsView : ContentView
     {
         public AppData appdata => (AppData)rootPage.BindingContext;
-        public List<PanelColumn> temp;
+        public List<PanelColumn> originalPanelColumns;
 
         public EventHandler ActionEventHandler => dashboardPage.PopupEventHandler;
 
@@ -23,7 +23,7 @@ namespace Dashboards
         public CardContentsView()
         {
             InitializeComponent();
-            temp = JsonConvert.DeserializeObject<List<PanelColumn>>(JsonConvert.SerializeObject(appdata.PanelColumns));
+            originalPanelColumns = JsonConvert.DeserializeObject<List<PanelColumn>>(JsonConvert.SerializeObject(appdata.PanelColumns));
             listView.DragDropController.UpdateSource = true;
         }
 

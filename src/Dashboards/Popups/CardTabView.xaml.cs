@@ -45,7 +45,7 @@ namespace Dashboards
         {
             if ((Application.Current.MainPage.Height > Application.Current.MainPage.Width) != originalPopupOrientiation)
             {
-                appdata.PanelColumns = new List<PanelColumn>(CardContentsView.temp);
+                appdata.PanelColumns = new List<PanelColumn>(CardContentsView.originalPanelColumns);
 
                 if (Application.Current.Properties.ContainsKey("dashSettings"))
                 {
@@ -111,7 +111,7 @@ namespace Dashboards
             // Prevent event pile-up
             InputTransparent = true;
 
-            dashboardPage.CardTabsCancel(CardControlsView.originalSettings, CardContentsView.temp);
+            dashboardPage.CardTabsCancel(CardControlsView.originalSettings, CardContentsView.originalPanelColumns);
         }
 
         private async void Default_Clicked(object sender, EventArgs e)

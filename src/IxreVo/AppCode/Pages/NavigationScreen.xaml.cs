@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Future = System.Threading.Tasks.Task;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Services;
@@ -61,7 +60,7 @@ namespace IxreVo
             Languages.Culture = culture;
             Xamarin.Forms.DependencyService.Get<ILocalize>().SetLocale(culture);
 
-            Xamarin.Forms.Application.Current.Properties["CurrentAPI"] = "API: " + (int)Service.APIVersion;
+            Xamarin.Forms.Application.Current.Properties["CurrentAPI"] = "API: " + Service.APIVersion;
             Xamarin.Forms.Application.Current.Properties["ShopAPIMin"] = Languages.Unreachable;
             Xamarin.Forms.Application.Current.Properties["ShopAPIMax"] = Languages.Unreachable;
             Xamarin.Forms.Application.Current.Properties["ShopBuild"] = Languages.Unreachable;
@@ -154,7 +153,7 @@ namespace IxreVo
             }
         }
 
-        public async Future NavigateToDashboard()
+        public async Task NavigateToDashboard()
         {
             InputTransparent = true;
 
@@ -184,7 +183,7 @@ namespace IxreVo
             ActivityIndicator.IsRunning = false;
         }
 
-        public async Future HandleLogin() {
+        public async Task HandleLogin() {
             appdata.SetLoginSMData();
             Dictionary<string, string> result = await Service.Login();
             if(result.ContainsKey("errorMessage") && !string.IsNullOrEmpty(result["errorMessage"])) {
@@ -207,7 +206,7 @@ namespace IxreVo
             }
         }
 
-        public async Future NavigateToConnectionInfo()
+        public async Task NavigateToConnectionInfo()
         {
             InputTransparent = true;
             AppData data = (AppData)BindingContext;
@@ -219,16 +218,16 @@ namespace IxreVo
             InputTransparent = false;
         }
 
-        public async Future ChangeLocalization(string language, Func<Future> OnLanguageChanged)
+        public async Task ChangeLocalization(string language, Func<Task> OnLanguageChanged)
         {
             if ((language != null && language != Languages.Cancel))
             {
-                var temp = Xamarin.Forms.Application.Current.Properties["currentLanguage"] as string;
-                if (!temp.Contains("en") || language != Languages.English)
+                var currentLanguage = Xamarin.Forms.Application.Current.Properties["currentLanguage"] as string;
+                if (!currentLanguage.Contains("en") || language != Languages.English)
                 {
-                    if (!temp.Contains("es") || language != Languages.Spanish)
+                    if (!currentLanguage.Contains("es") || language != Languages.Spanish)
                     {
-                        if (!temp.Contains("fr") || language != Languages.French)
+                        if (!currentLanguage.Contains("fr") || language != Languages.French)
                         {
                             if (language == Languages.English)
                             {
@@ -253,7 +252,7 @@ namespace IxreVo
             }
         }
 
-        public delegate Future RequestFunction(params object[] args);
+        public delegate Task RequestFunction(params object[] args);
         public delegate Task<T> TypedRequestFunction<T>(params object[] args);
 
         /// <summary>
@@ -279,7 +278,7 @@ namespace IxreVo
         /// <summary>
         /// utilize this function when the return of the original function has expected form and can be checked against the response object
         /// </summary>
-        public async Future TryCatch(RequestFunction requestFunction, params object[] functionArgs)
+        public async Task TryCatch(RequestFunction requestFunction, params object[] functionArgs)
         {
             try
             {
@@ -324,7 +323,7 @@ namespace IxreVo
         /// handles the Exception object by displaying its message within the device window 
         /// and navigating the connection info page for the user to make any updates to their profile
         /// </summary>
-        public async Future HandleError(string message, string title = "", string messagePreamble = "", string buttonText = "", Exception ex = null)
+        public async Task HandleError(string message, string title = "", string messagePreamble = "", string buttonText = "", Exception ex = null)
         {
             straightToConnectionInfo = true;
             string errorTitle = Languages.Error;
@@ -371,7 +370,7 @@ namespace IxreVo
         /// <summary>
         /// redirects the user to their connection information only if they are not already at the connection info page instance
         /// </summary>
-        public async Future GoToConnectionInfo()
+        public async Task GoToConnectionInfo()
         {
             straightToConnectionInfo = true;
             var stack = Navigation.NavigationStack;
@@ -389,7 +388,7 @@ namespace IxreVo
 
         #region application permission request handle
 
-        public async Future CheckPermissions(bool checkLocation = false, bool checkStorage = false)
+        public async Task CheckPermissions(bool checkLocation = false, bool checkStorage = false)
         {
             if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) != PermissionStatus.Granted)
             {

@@ -154,11 +154,11 @@ namespace IxreVo
         public List<string> options;
         public Dictionary<string, int> responseIDs;
 
-        public ProPromptValidationParameters(ProPromptType param1, List<string> param2 = null, Dictionary<string,int> param3 = null)
+        public ProPromptValidationParameters(ProPromptType proPromptType, List<string> options = null, Dictionary<string,int> responseIDs = null)
         {
-            this.proPromptType = param1;
-            this.options = param2;
-            this.responseIDs = param3;
+            this.proPromptType = proPromptType;
+            this.options = options;
+            this.responseIDs = responseIDs;
         }
     }
 }
