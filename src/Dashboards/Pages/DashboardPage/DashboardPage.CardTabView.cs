@@ -50,7 +50,7 @@ namespace Dashboards
         {
             get
             {
-                DataTemplate step1 = new DataTemplate(() =>
+                return new DataTemplate(() =>
                 {
                     StackLayout titleLayout = new StackLayout() { Orientation = StackOrientation.Horizontal, Spacing = 0, HeightRequest = 40, HorizontalOptions = LayoutOptions.FillAndExpand };
                     titleLayout.Children.Add(new BoxView() { Color = Color.Transparent, WidthRequest = 30 });
@@ -66,7 +66,6 @@ namespace Dashboards
                     titleLayout.Children.Add(title);
                     return titleLayout;
                 });
-                return step1;
             }
         }
 
@@ -74,7 +73,7 @@ namespace Dashboards
         {
             get
             {
-                DataTemplate step1 = new DataTemplate(() =>
+                return new DataTemplate(() =>
                 {
                     BoxView topRow = new BoxView() { Color = Color.DodgerBlue, HorizontalOptions = LayoutOptions.FillAndExpand };
                     StackLayout headerTitleLayout = new StackLayout() { Orientation = StackOrientation.Horizontal, Spacing = 0, HeightRequest = 40, HorizontalOptions=LayoutOptions.FillAndExpand };
@@ -94,7 +93,6 @@ namespace Dashboards
                     header.Children.Add(headerTitleLayout);
                     return header;
                 });
-                return step1;
             }
         }
         #endregion

@@ -132,9 +132,9 @@ namespace Dashboards
             // Setting the Transition
             Drawer.SetValue(SfNavigationDrawer.TransitionProperty, Transition.SlideOnTop);
             // Given Custom height for DrawerHeader
-            Drawer.SetValue(Syncfusion.SfNavigationDrawer.XForms.SfNavigationDrawer.DrawerHeaderHeightProperty, (float)(60f));
+            Drawer.SetValue(Syncfusion.SfNavigationDrawer.XForms.SfNavigationDrawer.DrawerHeaderHeightProperty, 60f);
             // Given Custom height for DrawerFooter
-            Drawer.SetValue(Syncfusion.SfNavigationDrawer.XForms.SfNavigationDrawer.DrawerFooterHeightProperty, (float)(0f));
+            Drawer.SetValue(Syncfusion.SfNavigationDrawer.XForms.SfNavigationDrawer.DrawerFooterHeightProperty, 0f);
 
             var drawerContent = new Grid();
             drawerContent.SetValue(BackgroundColorProperty, Color.White);
@@ -265,8 +265,8 @@ namespace Dashboards
                 frame.SetValue(WidthRequestProperty, 60.0d);
                 frame.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
                 frame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
-                frame.SetValue(Frame.CornerRadiusProperty, (float)(30f));
-                frame.SetValue(Frame.HasShadowProperty, (bool)(false));
+                frame.SetValue(Frame.CornerRadiusProperty, 30f);
+                frame.SetValue(Frame.HasShadowProperty, false);
                 frame.SetValue(Xamarin.Forms.Layout.IsClippedToBoundsProperty, true);
                 frame.SetValue(BackgroundColorProperty, Color.DodgerBlue);
                 button.Clicked += clicked;

@@ -39,7 +39,7 @@ namespace Dashboards
                 }
                 else if (option == Languages.About + " " + Languages.AppNameDashboards)
                 {
-                    AboutPage aboutPage = new AboutPage() { IsLicenceAgreementEnable = Service.APIVersion >= 6 };
+                    AboutPage aboutPage = new AboutPage() { IsLicenceAgreementEnable = Service.APIVersion >= DashboardsServiceManager.Versions.Eula };
                     aboutPage.Initialize(Languages.AppNameDashboards, ".Assets.Common.E2Logo.svg");
                     await Navigation.PushAsync(aboutPage);
 
@@ -76,7 +76,7 @@ namespace Dashboards
         {
            
                 ShowHideBusy(true);
-                await HandleData(await rootPage.AttemptServiceCall<ServerResponse<string>>(Service.RefreshDashboardPanel<string>, CurrentPanel.DashID, CurrentPanel.PanelID, isiOS), JSFunction.RefreshPanel); ;
+                await HandleData(await rootPage.AttemptServiceCall<ServerResponse<string>>(Service.RefreshDashboardPanel<string>, CurrentPanel.DashID, CurrentPanel.PanelID, isiOS), JSFunction.RefreshPanel);
             
         }
     }

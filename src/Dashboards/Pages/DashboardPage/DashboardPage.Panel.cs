@@ -30,11 +30,11 @@ namespace Dashboards
             {
 				foreach (dynamic column in columns)
 				{
-					string stringColumnName = column.DecimalType;
-					if (formattingDict.ContainsKey(stringColumnName) && formattingDict[stringColumnName] != null)
+					string decimalType = column.DecimalType;
+					if (formattingDict.ContainsKey(decimalType) && formattingDict[decimalType] != null)
                     {
 						string FieldKey = column.DisplayBindingField;
-						row[FieldKey] = formattingDict[stringColumnName].Convert(
+						row[FieldKey] = formattingDict[decimalType].Convert(
 							row[FieldKey], typeof(object), null,
 							new System.Globalization.CultureInfo(Application.Current.Properties["currentLanguage"] as string)
 						).ToString();
@@ -387,10 +387,7 @@ namespace Dashboards
 
 		void MenuBannerSizing(object sender, EventArgs args)
         {
-			ColumnDefinition s = IndicatorColumn;
-			ColumnDefinition i = OptionsColumn;
-
-			HomeColumn.Width = s.Width = i.Width = (MenuBanner.Height - MenuBanner.Padding.VerticalThickness);
+			HomeColumn.Width = IndicatorColumn.Width = OptionsColumn.Width = (MenuBanner.Height - MenuBanner.Padding.VerticalThickness);
 			LogoColumn.Width = (MenuBanner.Height - MenuBanner.Padding.VerticalThickness) * 2.809090909090909; // MAGIC NUMBER -- Ratio of logo size to icon size
 		}
 

@@ -83,7 +83,7 @@ namespace Dashboards
             MenuBanner.SizeChanged += MenuBannerSizing;
             SizeChanged += Sizing;
             ContentGrid.SizeChanged += ContentGrid_SizeChanged;
-            (this.appdata as AppData).PropertyChanged += Appdata_PropertyChanged;
+            this.appdata.PropertyChanged += Appdata_PropertyChanged;
             CardControls.Clicked += async (s, a) => await ShowCardControls();
             UpdateInnerKey();
             if (Xamarin.Forms.Application.Current.Properties.ContainsKey("dashSettings") == true)
@@ -121,7 +121,7 @@ namespace Dashboards
         {
             if (e.PropertyName == "CardColumns")
             {
-                if (this.listView.LayoutManager as Syncfusion.ListView.XForms.GridLayout is Syncfusion.ListView.XForms.GridLayout Layout)
+                if (this.listView.LayoutManager is Syncfusion.ListView.XForms.GridLayout Layout)
                     Layout.SpanCount = this.appdata.CardColumns;
             }
         }
@@ -168,10 +168,8 @@ namespace Dashboards
                 var dash = dashList[0].List[0];
                 (((BStack.Children[0] as Grid).Children[1] as Grid).Children[0] as Syncfusion.ListView.XForms.SfListView).SelectedItem = CurrentPanel = dash;
                 HeaderLabel.Text = dash.PanelTitle;
-                var DashID = dash.DashID;
-                var PanelID = dash.PanelID;
 
-                var response = await rootPage.AttemptServiceCall(Service.GetDashboardPanelHTML<string>, DashID, PanelID, isiOS);
+                var response = await rootPage.AttemptServiceCall(Service.GetDashboardPanelHTML<string>, dash.DashID, dash.PanelID, isiOS);
                 await HandleData(response, JSFunction.None);
                 firstAppearance = false;
             }

@@ -252,7 +252,7 @@ namespace IxreVo
 
         private void BarcodeOverlay_PaintSurface(object sender, SKPaintSurfaceEventArgs e)
         {
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 var ctx = e.Surface.Canvas;
                 SelectedIndex = -1;
@@ -340,8 +340,7 @@ namespace IxreVo
 
         public void DrawDebugInfo(SKCanvas canvas, int resultIndex)
         {
-            var resultsList = ResultsList;
-            BarcodeResult result = resultsList[resultIndex];
+            BarcodeResult result = ResultsList[resultIndex];
 
             var first = new StringBuilder();
             first.Append("TOP=");
@@ -445,7 +444,7 @@ namespace IxreVo
 
             ResultsList = args.BarcodeResults.ToList();
            
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 Draw();
             }
@@ -515,8 +514,7 @@ namespace IxreVo
                     }
                 }
             }
-            var result = new Point(x, y);
-            return result;
+            return new Point(x, y);
         }
     }
 }

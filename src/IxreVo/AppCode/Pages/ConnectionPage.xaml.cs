@@ -620,7 +620,6 @@ namespace IxreVo
                         Scanner.Opacity = 0.5;
                     }
                 }
-                string ssid = DependencyService.Get<IConnectionInfo>().GetCurrentWiFiSSID();
                 AppData binding = (AppData) BindingContext;
                 string ssidInUse = DependencyService.Get<IConnectionInfo>().GetCurrentWiFiSSID();
                 if (Utilities.Matches(ssidInUse, "<unknown ssid>"))
