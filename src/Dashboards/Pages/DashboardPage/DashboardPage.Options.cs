@@ -39,7 +39,7 @@ namespace Dashboards
                 }
                 else if (option == Languages.About + " " + Languages.AppNameDashboards)
                 {
-                    AboutPage aboutPage = new AboutPage() { IsLicenceAgreementEnable = Service.APIVersion >= DashboardsServiceManager.Versions.Eula };
+                    AboutPage aboutPage = new AboutPage() { IsLicenceAgreementEnable = Service.APIVersion >= 6 };
                     aboutPage.Initialize(Languages.AppNameDashboards, ".Assets.Common.E2Logo.svg");
                     await Navigation.PushAsync(aboutPage);
 
