@@ -47,12 +47,13 @@ namespace Dashboards.Host
             Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
-                Post(s =>
+                Interlocked.Increment(ref pending);
+                queue.Add((s =>
                 {
                     try { d(s); }
                     catch (Exception e) { error = e; }
                     finally { done.Set(); }
-                }, state);
+                }, state)); // unlike Post, throws once stopped: nothing would set done
                 done.Wait();
             }
             if (error != null)
