@@ -1,10 +1,14 @@
+using System;
 using System.IO;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using GoogleVisionBarCodeScanner;
+using IxreVo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Rg.Plugins.Popup.Services;
 using SkiaSharp;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Dashboards.Tests
@@ -91,9 +95,9 @@ namespace Dashboards.Tests
                 await AppSession.RestartServer(data => data["users"][0]["password"] = "Changed1");
                 await app.Tap("RefreshPanelLandscape");
                 await app.See("Unable to Login: Invalid user name or password.");
-                while (app.Screen().Contains("== alert"))
-                    await app.Run("answer ok");
+                await app.Run("answer ok");
                 await app.See("== page ConnectionPage ==");
+                Assert.DoesNotContain("== alert", app.Screen());
                 Shows(app, "CustomEntry UserName: [jsmith]", "CustomEntry Password: [********]");
             }
             finally
@@ -139,12 +143,13 @@ namespace Dashboards.Tests
         public async Task Companies_PickFillsFields_NewDeleteUndo()
         {
             var app = new AppSession();
-            var company = new { CompanyInfo = "Alpha Works", APIKey = AppSession.ApiKey, Server = "https://alpha.example", Username = "jsmith", Password = "a" };
-            var other = new { CompanyInfo = "Beta Plant", APIKey = AppSession.ApiKey, Server = "https://beta.example", Username = "viewer", Password = "b" };
+            const string savedKey = "E2OLD-1B2C-3D4E";
+            var company = new { CompanyInfo = "Alpha Works", APIKey = savedKey, Server = "https://alpha.example", Username = "jsmith", Password = "a" };
+            var other = new { CompanyInfo = "Beta Plant", APIKey = savedKey, Server = "https://beta.example", Username = "viewer", Password = "b" };
             File.WriteAllText(app.Storage, JsonConvert.SerializeObject(new
             {
-                APIKey = AppSession.ApiKey,
-                companyDict = JsonConvert.SerializeObject(new JObject { [AppSession.ApiKey.ToLower()] = JArray.FromObject(new[] { other, company }) })
+                APIKey = savedKey,
+                companyDict = JsonConvert.SerializeObject(new JObject { [savedKey.ToLower()] = JArray.FromObject(new[] { other, company }) })
             }));
             using var _ = await AppSession.Start(reuse: app);
             await app.See("Beta Plant");
@@ -163,6 +168,14 @@ namespace Dashboards.Tests
             await app.Tap("Undo");
             Shows(app, "#0* CustomLabel: Alpha Works", "#1 CustomLabel: Beta Plant", "CustomEntry Server: [https://alpha.example]");
             Assert.DoesNotContain("New Company", app.Screen());
+            // Connecting with a key that no saved company has saves the new company under that key alone.
+            await app.Connect();
+            await app.See("AcceptButton");
+            await app.Tap("AcceptButton");
+            await app.See("== page DashboardPage ==");
+            var saved = JObject.Parse((string)Saved(app)["companyDict"]);
+            Assert.DoesNotContain("Alpha Works", saved[AppSession.ApiKey.ToLower()].ToString());
+            Assert.Contains("Alpha Works", saved[savedKey.ToLower()].ToString());
         }
 
         // Job 4: the page comes back in the chosen language, also after quitting and starting again; About shows the app's name and version.
@@ -173,8 +186,13 @@ namespace Dashboards.Tests
             await app.See("== page ConnectionPage ==");
             await app.Tap("Options");
             await app.TapText("Change Language");
-            await app.Tap("Spanish");
+            var languages = await app.Head.OnUi(() => (ChangeLanguageView)PopupNavigation.Instance.PopupStack[0].Content);
+            await app.Head.OnUi(() => { languages.LanguagesEventHandler(Languages.Spanish, EventArgs.Empty); languages.LanguagesEventHandler(Languages.Spanish, EventArgs.Empty); });
             await app.See("Label: Servidor");
+            double width = languages.FindByName<StackLayout>("LanguageStack").WidthRequest;
+            await app.Head.OnUi(() => Application.Current.MainPage.Layout(new Rectangle(0, 0, 731, 411)));
+            Assert.Equal(width, languages.FindByName<StackLayout>("LanguageStack").WidthRequest);
+            await app.Head.OnUi(() => Application.Current.MainPage.Layout(new Rectangle(0, 0, 411, 731)));
             await app.Tap("Options");
             await app.TapText("Cambiar idioma");
             await app.Tap("French");
@@ -222,6 +240,17 @@ namespace Dashboards.Tests
             await app.See("CustomEntry Server: [https://e2.example]");
             Shows(app, "CustomEntry UserName: [jsmith]", $"CustomEntry APIKey: [{AppSession.ApiKey}]");
             File.Delete(image);
+            // Painting the same results again draws one rectangle a code, not one more each paint.
+            var scanner = await app.Head.OnUi(() =>
+            {
+                var view = new CodeScanner();
+                view.Layout(new Rectangle(0, 0, 400, 400));
+                view.ResultsList.Add(new BarcodeResult { DisplayValue = "A", ActualPreviewWidth = 400, ActualPreviewHeight = 400, TopRightX = 100, BottomLeftY = 100 });
+                return view;
+            });
+            await app.Head.OnUi(scanner.Draw);
+            await app.Head.OnUi(scanner.Draw);
+            Assert.Equal(1, await app.Head.OnUi(() => scanner.ScaledRectangles.Count));
         }
     }
 }

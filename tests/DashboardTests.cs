@@ -166,10 +166,37 @@ namespace Dashboards.Tests
         [Fact]
         public async Task CardSettings_KeptPerPanelAndOrientation()
         {
+            // Dashboard 1's panel 101 and dashboard 110's panel 1 run together as "1101".
+            await AppSession.StartServer();
+            await AppSession.RestartServer(data =>
+            {
+                data["dashboards"][2]["id"] = 110;
+                data["dashboards"][2]["panels"][0]["id"] = 1;
+                data["users"][0]["menu"] = new JsonArray(1, 2, 110);
+                data["users"][0]["access"] = new JsonArray(1, 2, 110);
+            });
+            try
+            {
+                await KeptPerPanelAndOrientation();
+            }
+            finally
+            {
+                await AppSession.RestartServer();
+            }
+        }
+
+        static async Task KeptPerPanelAndOrientation()
+        {
             using var app = await OnFirstPanel();
             await app.Tap("CardControls");
             await Slide(app, "ColumnSlider", 3);
             await app.Tap("Save");
+            await Pick(app, "Scrap by Work Center");
+            await app.Tap("ShowDataLandscape");
+            await app.See("#3 CustomLabel:");
+            await app.Tap("CardControls");
+            Assert.Contains("ColumnValue: 1 Columns", app.Screen());
+            await app.Tap("Close");
             await Pick(app, "Monthly Sales");
             await app.Tap("ShowDataLandscape");
             await app.See("October");
@@ -247,7 +274,7 @@ namespace Dashboards.Tests
             await app.TapText("OK");
             await app.See("== page DashboardPage ==");
             var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(app.Storage))["dashSettings"]);
-            Assert.Equal(0.3, (double)settings[AppSession.ApiKey + "1102"]["SplitRatiosDict"]["TrueTrueTrue"]["GetSetValue"]);
+            Assert.Equal(0.3, (double)settings[AppSession.ApiKey + "|1|102"]["SplitRatiosDict"]["TrueTrueTrue"]["GetSetValue"]);
         }
     }
 }

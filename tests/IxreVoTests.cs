@@ -62,8 +62,12 @@ namespace Dashboards.Tests
         [InlineData(300, 100, 411, 137)]
         [InlineData(100, 300, 243.67, 731)]
         [InlineData(200, 200, 411, 411)]
-        public async Task FullScreenImageView_KeepsTheImageAspectRatioWithinThePhoneScreen(int width, int height, double expectedWidth, double expectedHeight)
+        [InlineData(400, 500, 411, 513.75)]
+        [InlineData(900, 600, 616.5, 411, true)]
+        public async Task FullScreenImageView_KeepsTheImageAspectRatioWithinThePhoneScreen(int width, int height, double expectedWidth, double expectedHeight, bool landscape = false)
         {
+            if (landscape)
+                await head.OnUi(() => Application.Current.MainPage.Layout(new Rectangle(0, 0, 731, 411)));
             using var bitmap = new SKBitmap(width, height);
             byte[] png = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray();
             FullScreenImageView view = null;

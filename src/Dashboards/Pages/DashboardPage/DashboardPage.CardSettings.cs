@@ -146,7 +146,7 @@ namespace Dashboards
             var popup = new PopupDialog<string>(dialog, false);
             dialog.OptionEventHandler += (str, obj) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult((string)str);
+                popup.PageClosedTaskCompletionSource.TrySetResult((string)str);
             };
             await PopupNavigation.Instance.PushAsync(popup);
             await popup.PageClosedTask;

@@ -29,7 +29,7 @@ namespace Dashboards
             controls.BackgroundColor = Color.Transparent;
             this.PopupEventHandler = (str, obj) =>
             {
-                controls.PageClosedTaskCompletionSource.SetResult((string)str);
+                controls.PageClosedTaskCompletionSource.TrySetResult((string)str);
             };
             await PopupNavigation.Instance.PushAsync(controls, true);
             await controls.PageClosedTask;

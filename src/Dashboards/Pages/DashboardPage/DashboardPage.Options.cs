@@ -25,7 +25,7 @@ namespace Dashboards
                 OptionsView optionsView = new OptionsView(optionsList, null, null);
                 var optionsPopup = new PopupDialog<string>(optionsView, false, false);
 
-                optionsView.OptionEventHandler += delegate (object str, EventArgs obj) { optionsPopup.PageClosedTaskCompletionSource.SetResult(((string)str)); };
+                optionsView.OptionEventHandler += delegate (object str, EventArgs obj) { optionsPopup.PageClosedTaskCompletionSource.TrySetResult(((string)str)); };
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(optionsPopup);
                 string option = await (optionsPopup.PageClosedTask);
 
@@ -48,7 +48,7 @@ namespace Dashboards
                 {
                     SplitAdjusterView dialog = new SplitAdjusterView(ContentGrid.Height, ContentGrid.Width);
                     var adjustSplitPopup = new PopupDialog<double>(dialog, false, false);
-                    dialog.ClosedEventHandler += delegate (object db, EventArgs obj) { dialog.closing = true; adjustSplitPopup.PageClosedTaskCompletionSource.SetResult((double)db); };
+                    dialog.ClosedEventHandler += delegate (object db, EventArgs obj) { dialog.closing = true; adjustSplitPopup.PageClosedTaskCompletionSource.TrySetResult((double)db); };
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(adjustSplitPopup);
                     double ratio = await adjustSplitPopup.PageClosedTask;
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();

@@ -63,7 +63,7 @@ namespace Dashboards
         {
             if (CurrentPanel != null)
             {
-                _APIDashPanelKey = Service.DashboardSMData.APIKey + CurrentPanel.DashID + CurrentPanel.PanelID;
+                _APIDashPanelKey = Service.DashboardSMData.APIKey + "|" + CurrentPanel.DashID + "|" + CurrentPanel.PanelID;
                 return;
             }
             _APIDashPanelKey = "";

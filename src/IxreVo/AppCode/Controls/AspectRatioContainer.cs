@@ -26,8 +26,8 @@ namespace IxreVo
                 }
                 else
                 {
-                    height = ContainerHeight / 2;
-                    width = ContainerHeight / 2 * AspectRatio;
+                    height = ContainerHeight;
+                    width = ContainerHeight * AspectRatio;
                 }
             }
             else
@@ -40,8 +40,7 @@ namespace IxreVo
                 }
                 else
                 {
-                    width = widthConstraint / 2;
-                    height = (widthConstraint / 2) * (1 / AspectRatio);
+                    height = width * (1 / AspectRatio);
                 }
             }
             return new SizeRequest(new Size(width, height));

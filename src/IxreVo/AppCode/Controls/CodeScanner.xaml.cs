@@ -216,8 +216,11 @@ namespace IxreVo
 
         private void ClearTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            Clear();
-            Draw();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                Clear();
+                BarcodeOverlay.InvalidateSurface();
+            });
         }
 
         public void Clear()
@@ -257,6 +260,8 @@ namespace IxreVo
                 var ctx = e.Surface.Canvas;
                 SelectedIndex = -1;
                 ctx.Clear();
+                Rectangles.Clear();
+                ScaledRectangles.Clear();
 
                 var firstResult = ResultsList.FirstOrDefault();
                 if (firstResult == null)
@@ -368,7 +373,7 @@ namespace IxreVo
             second.Append(" ");
             canvas.DrawCircle(result.BottomRightX, result.BottomRightY, 20, textPaint);
 
-            var scaled = ScaledRectangles.Last();
+            var scaled = ScaledRectangles[resultIndex];
 
             var last = new StringBuilder();
             last.Append("TOP=");

@@ -18,7 +18,7 @@ namespace IxreVo
             PopupDialog<string> popup = new PopupDialog<string>(view);
             view.LanguagesEventHandler += new EventHandler((sender, e) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult((string)sender);
+                popup.PageClosedTaskCompletionSource.TrySetResult((string)sender);
             });
             await PopupNavigation.Instance.PushAsync(popup);
             string language = await popup.PageClosedTask;
@@ -39,7 +39,7 @@ namespace IxreVo
             PopupDialog<string> popup = new PopupDialog<string>(view);
             view.OptionEventHandler += new EventHandler((str, obj) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult((string)str);
+                popup.PageClosedTaskCompletionSource.TrySetResult((string)str);
             });
             await PopupNavigation.Instance.PushAsync(popup);
             string option = await popup.PageClosedTask;

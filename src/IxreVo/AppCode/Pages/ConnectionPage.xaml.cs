@@ -424,7 +424,7 @@ namespace IxreVo
             }
 
             CompanyDict[dictKey] = new HashSet<CompanyData>();
-            foreach (var companyData in CompanyList)
+            foreach (var companyData in CompanyList.Where(c => c.APIKey?.ToLower() == dictKey))
             {
                 CompanyDict[dictKey].Add(companyData);
             }
@@ -448,11 +448,11 @@ namespace IxreVo
             var popup = new PopupDialog<string>(scanDialog, false, false);
             scanDialog.CancelButtonEventHandler += (send, obj) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult("");
+                popup.PageClosedTaskCompletionSource.TrySetResult("");
             };
             scanDialog.ScanResultEventHandler += (result, obj) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult((string)result);
+                popup.PageClosedTaskCompletionSource.TrySetResult((string)result);
             };
             try
             {
@@ -534,7 +534,7 @@ namespace IxreVo
         {
             return !string.IsNullOrEmpty(Server.Text) && !string.IsNullOrEmpty(APIKey.Text) &&
                    !string.IsNullOrEmpty(UserName.Text) && !string.IsNullOrEmpty(Password.Text) &&
-                   (!terminalRequired || !string.IsNullOrEmpty(Terminal.Text));
+                   !appdata.LockOutOfApp && (!terminalRequired || !string.IsNullOrEmpty(Terminal.Text));
         }
         
         /*

@@ -187,13 +187,13 @@ namespace IxreVo
             appdata.SetLoginSMData();
             Dictionary<string, string> result = await Service.Login();
             if(result.ContainsKey("errorMessage") && !string.IsNullOrEmpty(result["errorMessage"])) {
-                await HandleError("Unable to Login: " + result["errorMessage"]);
+                throw new Exception("Unable to Login: " + result["errorMessage"]);
             }
             if(result.ContainsKey("result") && !string.IsNullOrEmpty(result["result"])){
                 appdata._sessionToken = result["result"];
                 appdata.SetLoginSMData();
             } else {
-                await HandleError(Languages.SessionTokenError);
+                throw new Exception(Languages.SessionTokenError);
             }
         }
 

@@ -23,6 +23,7 @@ namespace IxreVo
             }
             MainPage_SizeChanged(null, null);
             Xamarin.Forms.Application.Current.MainPage.SizeChanged += MainPage_SizeChanged;
+            LanguagesEventHandler = (sender, e) => Xamarin.Forms.Application.Current.MainPage.SizeChanged -= MainPage_SizeChanged;
             LanguageStack.SizeChanged += Sizing;
         }
 
