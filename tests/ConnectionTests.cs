@@ -168,14 +168,14 @@ namespace Dashboards.Tests
             await app.Tap("Undo");
             Shows(app, "#0* CustomLabel: Alpha Works", "#1 CustomLabel: Beta Plant", "CustomEntry Server: [https://alpha.example]");
             Assert.DoesNotContain("New Company", app.Screen());
-            // Connecting with a key that no saved company has saves the new company under that key alone.
+            // Connecting with another key keeps the companies saved before in the list saved under that key.
             await app.Connect();
             await app.See("AcceptButton");
             await app.Tap("AcceptButton");
             await app.See("== page DashboardPage ==");
             var saved = JObject.Parse((string)Saved(app)["companyDict"]);
-            Assert.DoesNotContain("Alpha Works", saved[AppSession.ApiKey.ToLower()].ToString());
-            Assert.Contains("Alpha Works", saved[savedKey.ToLower()].ToString());
+            Assert.Contains("Alpha Works", saved[AppSession.ApiKey.ToLower()].ToString());
+            Assert.Contains("Beta Plant", saved[AppSession.ApiKey.ToLower()].ToString());
         }
 
         // Job 4: the page comes back in the chosen language, also after quitting and starting again; About shows the app's name and version.

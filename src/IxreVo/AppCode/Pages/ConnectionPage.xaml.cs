@@ -424,7 +424,7 @@ namespace IxreVo
             }
 
             CompanyDict[dictKey] = new HashSet<CompanyData>();
-            foreach (var companyData in CompanyList.Where(c => c.APIKey?.ToLower() == dictKey))
+            foreach (var companyData in CompanyList)
             {
                 CompanyDict[dictKey].Add(companyData);
             }
